@@ -132,6 +132,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
 
 		public void ShowRoutes()
 		{
+            _ready = false;
             Config.Map.DistanceUnits du = Config.Map.DistanceUnit;
             // The enum value is formatted by its name into the script call.
             this.webView2.ExecuteScriptAsync(string.Format("Map.showRoutes(1, {0})", du));

@@ -1,0 +1,15 @@
+using System;
+using Microsoft.Extensions.Logging;
+
+namespace PELDEBEX.Utils.Common
+{
+    public static class AppLogger
+    {
+        private static readonly ILoggerFactory factory = LoggerFactory.Create(builder => builder.AddConsole());
+
+        public static ILogger CreateLogger(Type type)
+        {
+            return factory.CreateLogger(type);
+        }
+    }
+}
