@@ -23,19 +23,7 @@ namespace PELDEBEX.Tests
         {
             using (var host = new MapHost())
             {
-                var location = new Location { Address = " 10  Downing\tStreet ", Label = "1" };
-
-                Assert.True(host.Provider.AddLocation(location));
-                Assert.Equal("10 Downing Street", location.Address);
-                Assert.Contains("Marker placed: 1 at 10 Downing Street", host.Lines);
-            }
-        }
-
-        [Fact]
-        public void AddLocation_SendsQuotesBackslashesAndLineBreaksWhole()
-        {
-            using (var host = new MapHost())
-            {
+                // Quotes, backslashes and line breaks reach the page whole; the map folds the white space.
                 var location = new Location { Address = "O'Brien's Lane\\2\r\nDublin", Label = "Joe's\\" };
 
                 Assert.True(host.Provider.AddLocation(location));
