@@ -113,6 +113,13 @@ namespace PELDEBEX.Tests
                 Assert.True(host.Provider.MoveDown(0));
                 host.Provider.ShowRoute(stops);
                 Assert.Equal("Route: Vienna > Paris > Rome (METRIC)", host.Lines.Last());
+
+                // The provider's list follows the map: the stop removed at an index is the one moved there.
+                Assert.False(host.Provider.MoveUp(0));
+                Assert.False(host.Provider.MoveDown(2));
+                host.Provider.RemoveLocation(0);
+                Assert.Contains("Marker removed: Vienna at Vienna", host.Lines);
+                Assert.True(host.Provider.AddLocation(stops[2]));
             }
         }
 

@@ -136,9 +136,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
             Config.Map.DistanceUnits du = Config.Map.DistanceUnit;
             // The enum value is formatted by its name into the script call.
             this.webView2.ExecuteScriptAsync(string.Format("Map.showRoutes(1, {0})", du));
-			WaitWebControlLoaded();
-
-			_hasRoutes = true;
+			_hasRoutes = WaitWebControlLoaded();
 		}
 
 		public void ClearRoutes()
@@ -160,20 +158,20 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			this.webView2.ExecuteScriptAsync("Map.print()");
 		}
 
-        public void MoveUp(int index)
+        public bool MoveUp(int index)
         {
             ClearRoutes();
             _ready = false;
             this.webView2.ExecuteScriptAsync(string.Format("Map.moveUp({0})", index));
-            WaitWebControlLoaded();
+            return WaitWebControlLoaded();
         }
 
-        public void MoveDown(int index)
+        public bool MoveDown(int index)
         {
             ClearRoutes();
             _ready = false;
             this.webView2.ExecuteScriptAsync(string.Format("Map.moveDown({0})", index));
-            WaitWebControlLoaded();
+            return WaitWebControlLoaded();
         }
 
         #region helpers

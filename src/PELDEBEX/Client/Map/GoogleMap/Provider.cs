@@ -140,13 +140,22 @@ namespace PELDEBEX.Client.Map.GoogleMap
 
         public bool MoveUp(int index)
         {
-            this._mapControl.MoveUp(index);
+            // The list is reordered as the map is, so that both keep the same index for each stop.
+            if (this._mapControl.MoveUp(index) == false || index < 1 || index >= this._locations.Count)
+                return false;
+            Location location = this._locations[index - 1];
+            this._locations[index - 1] = this._locations[index];
+            this._locations[index] = location;
             return true;
         }
 
         public bool MoveDown(int index)
         {
-            this._mapControl.MoveDown(index);
+            if (this._mapControl.MoveDown(index) == false || index < 0 || index >= this._locations.Count - 1)
+                return false;
+            Location location = this._locations[index + 1];
+            this._locations[index + 1] = this._locations[index];
+            this._locations[index] = location;
             return true;
         }
     }
