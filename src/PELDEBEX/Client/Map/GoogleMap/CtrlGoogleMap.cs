@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.WinForms;
 using Microsoft.Web.WebView2.Core;
-using Range = PELDEBEX.Client.Global.Global;
 using Config = PELDEBEX.Client.Config;
 using System.Runtime.InteropServices;
 using IO = System.IO;
@@ -23,7 +22,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
 	{
 		/// <summary>
 		/// _ready is cleared before each script call and set again by a page callback or by the
-		/// wait timeout. _success and _as carry the result of the latest lookup.
+		/// wait timeout. _success and _foundAddress carry the result of the latest lookup.
 		/// </summary>
 		private bool _ready, _success, _hasRoutes, m_bIsLoaded;
 		private readonly static TimeSpan Timeout = TimeSpan.FromSeconds(10);
@@ -32,7 +31,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
 
 		private IContainer components;
 
-        private string _as;
+        private string _foundAddress;
         private WebView2 webView2;
 
         public CtrlGoogleMap()
@@ -49,15 +48,15 @@ namespace PELDEBEX.Client.Map.GoogleMap
 
 		private void AttachHandlers()
 		{
-			Load += CtrlHTMLMap_LoadAsync;
+			Load += CtrlGoogleMap_LoadAsync;
 		}
 
-		private async void CtrlHTMLMap_LoadAsync(object o, EventArgs y)
+		private async void CtrlGoogleMap_LoadAsync(object sender, EventArgs e)
 		{		
 
 			// The WebView2 user data lives under the application temp path rather than next to the
 			// executable.
-			string folder = IO.Path.Combine(Range.TempPath, "WebView2Cache");
+			string folder = IO.Path.Combine(Global.Global.TempPath, "WebView2Cache");
 
             var environment = await CoreWebView2Environment.CreateAsync(userDataFolder: folder);
             // The environment must be created and the core initialised before the host object is
@@ -67,17 +66,16 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			// The page calls back through this object with MapLoaded, ScriptDone, AddressFound and
 			// AddressNotFound.
 			webView2.CoreWebView2.AddHostObjectToScript("ctrlmap", this);
-            setMapUrl();
+            SetMapUrl();
 
 		}
 
 		/// <summary>
 		/// Google Map Implementation
 		/// </summary>
-		private void setMapUrl()
+		private void SetMapUrl()
 		{
-             Uri uri = new Uri(Config.Map.GoogleMapURL);
-            webView2.Source = uri;
+            webView2.Source = new Uri(Config.Map.GoogleMapURL);
         }
 
 		public void Release()
@@ -89,7 +87,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
 		{
 			_ready = false;
 			webView2.ExecuteScriptAsync("Map.showTraffic()");
-            WaitWebControlLoaded();
+            WaitForPageReply();
 		}
 
 
@@ -105,16 +103,16 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			// Both values go inside single-quoted script literals and must be escaped. A null
 			// address is sent as an empty string.
 			this.webView2.ExecuteScriptAsync("Map.findLocation('" + EscapeScriptString(address) + "', '', '" + EscapeScriptString(location.Label) + "')");
-			if (WaitWebControlLoaded() == false)
+			if (WaitForPageReply() == false)
 			{
 				CtrlGoogleMap.ShowMessage(Language.LanguageService.GetString("Locations request has failed"));
 				return false;
 			}
 
-			// _as holds the address the page reported, which replaces the caller's text.
+			// _foundAddress holds the address the page reported, which replaces the caller's text.
 			if (_success)
 			{
-				location.Address = _as;
+				location.Address = _foundAddress;
 			}
 
 			return _success;
@@ -126,24 +124,23 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			_ready = false;
 			_success = false;
 			this.webView2.ExecuteScriptAsync(string.Format("Map.removeLocation({0})", index));
-			if (WaitWebControlLoaded() == false)
+			if (WaitForPageReply() == false)
 				CtrlGoogleMap.ShowMessage(Language.LanguageService.GetString("Locations request has failed"));
 		}
 
 		public void ShowRoutes()
 		{
             _ready = false;
-            Config.Map.DistanceUnits du = Config.Map.DistanceUnit;
             // The enum value is formatted by its name into the script call.
-            this.webView2.ExecuteScriptAsync(string.Format("Map.showRoutes(1, {0})", du));
-			_hasRoutes = WaitWebControlLoaded();
+            this.webView2.ExecuteScriptAsync(string.Format("Map.showRoutes(1, {0})", Config.Map.DistanceUnit));
+			_hasRoutes = WaitForPageReply();
 		}
 
 		public void ClearRoutes()
 		{
 			_ready = false;
 			this.webView2.ExecuteScriptAsync("Map.clearRoutes()");
-			WaitWebControlLoaded();
+			WaitForPageReply();
 
 			_hasRoutes = false;
 		}
@@ -163,7 +160,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
             ClearRoutes();
             _ready = false;
             this.webView2.ExecuteScriptAsync(string.Format("Map.moveUp({0})", index));
-            return WaitWebControlLoaded();
+            return WaitForPageReply();
         }
 
         public bool MoveDown(int index)
@@ -171,7 +168,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
             ClearRoutes();
             _ready = false;
             this.webView2.ExecuteScriptAsync(string.Format("Map.moveDown({0})", index));
-            return WaitWebControlLoaded();
+            return WaitForPageReply();
         }
 
         #region helpers
@@ -181,7 +178,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
         /// and set _ready. Polls every 100 ms for up to 10 seconds and returns false on timeout. It
         /// sets _ready on timeout so that a later loop cannot stay waiting.
         /// </summary>
-        private bool WaitWebControlLoaded()
+        private bool WaitForPageReply()
 		{
 			Stopwatch timer = Stopwatch.StartNew();
 			while (_ready == false)
@@ -238,14 +235,13 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			DoAddressNotFound(address);
 		}
 		
-		private void DoAddressNotFound(string o)
+		private void DoAddressNotFound(string address)
 		{
 			_success = false;
 			// _ready is set after _success so the waiting loop never sees a finished call with a
 			// stale result.
 			_ready = true;
-            string ls = Language.LanguageService.GetString("Address '{0}' could not be found");
-            ShowMessage(string.Format(ls, o));
+            ShowMessage(string.Format(Language.LanguageService.GetString("Address '{0}' could not be found"), address));
         }
 
 		public void AddressFound(string address)
@@ -261,9 +257,9 @@ namespace PELDEBEX.Client.Map.GoogleMap
 			DoAddressFound(address);
 		}
 
-		private void DoAddressFound(string o)
+		private void DoAddressFound(string address)
 		{
-			_as = o;
+			_foundAddress = address;
 			_success = true;
 			_ready = true;
 		}
