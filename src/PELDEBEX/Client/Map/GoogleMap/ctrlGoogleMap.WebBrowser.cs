@@ -281,7 +281,7 @@ namespace PELDEBEX.Client.Map.GoogleMap
         static private void ShowMessage(String message)
         { 
             String title =  LanguageService.GetString("Form.Map.GoogleMap.frmDialog.Title");
-            using (frmDialog dialog = new frmDialog { Text = title, TopMost = true, Message = message })
+            using (FrmDialog dialog = new FrmDialog { Text = title, TopMost = true, Message = message })
             {
                 dialog.ShowDialog();
             }
