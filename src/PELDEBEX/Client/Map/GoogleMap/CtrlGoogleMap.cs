@@ -279,8 +279,6 @@ namespace PELDEBEX.Client.Map.GoogleMap
         #endregion
         #endregion
 
-        #region Component Designer generated code
-
         protected override void Dispose(bool disposing)
 		{
 			if (disposing)
@@ -324,7 +322,6 @@ namespace PELDEBEX.Client.Map.GoogleMap
             ResumeLayout(false);
 
 		}
-		#endregion
 		#endregion
 	}
 }
